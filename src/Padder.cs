@@ -28,9 +28,8 @@ namespace Padder
 
         private void CreatePaddedFile(byte[] originalBytes, int targetKiloBytesCount, string path, BitSize bitSize)
         {
-            // The division drops any remainder, so the size check and the copy spacing use whole
-            // kilobytes. Validation only lets through lengths that land exactly on a listed
-            // kilobyte count.
+            // Validation only lets through lengths that are a whole number of kilobytes and land
+            // exactly on a listed kilobyte count, so this division leaves no remainder.
             var originalKiloBytesCount = CalculateKiloBytesCount(originalBytes.Length);
             // A target smaller than the original is skipped silently, so no file is written for
             // it. An equal size still writes a one-copy duplicate.
@@ -81,7 +80,7 @@ namespace Padder
             // These are kilobyte counts from 16 KB up to 16384 KB (128 Mbit). An image outside
             // this list is rejected before any output is written.
             var supportedSizes = new[] {16, 32, 64, 128, 256, 512, 1024, 2048, 4096, 8192, 16384};
-            if (!supportedSizes.Contains(kiloBytesCount))
+            if (bytesCount % 1024 != 0 || !supportedSizes.Contains(kiloBytesCount))
             {
                 throw new WrongFileSizeException();
             }

@@ -100,13 +100,15 @@ namespace Padder.Tests
             Assert.Empty(Written());
         }
 
-        [Fact]
-        public void UnsupportedSizeIsReportedAndNothingWritten()
+        [Theory]
+        [InlineData(5000)]
+        [InlineData(2048 * KiloByte + 1)]
+        public void UnsupportedSizeIsReportedAndNothingWritten(int length)
         {
             var source = Path.Combine(_folder, "odd.vb");
-            File.WriteAllBytes(source, new byte[5000]);
+            File.WriteAllBytes(source, new byte[length]);
 
-            Assert.Equal("File size is not supported" + Environment.NewLine, Run("", source));
+            Assert.Equal("File size is not supported" + Environment.NewLine, Run("", source, "16"));
             Assert.Empty(Written());
         }
 
