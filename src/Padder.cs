@@ -52,10 +52,10 @@ namespace Padder
             // The enum name minus its "Mbit" prefix becomes the suffix, so Mbit64 on "game.vb"
             // produces "game_pad64.vb" beside the source. An existing file with that name is
             // overwritten.
-            var newFileDirectory = bitSize.ToString().Replace("Mbit", "");
+            var sizeSuffix = bitSize.ToString().Replace("Mbit", "");
             var extension = Path.GetExtension(sourceFilePath);
 
-            var targetFileName = $"{sourceFileName}_pad{newFileDirectory}{extension}";
+            var targetFileName = $"{sourceFileName}_pad{sizeSuffix}{extension}";
             return Path.Combine(directory, targetFileName);
         }
 
