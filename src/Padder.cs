@@ -21,8 +21,7 @@ namespace Padder
             foreach (var bitSize in targetBitSize)
             {
                 // The enum value is the target size in kilobytes.
-                var bitSizeInt = (int) bitSize;
-                CreatePaddedFile(originalBytes, bitSizeInt, path, bitSize);
+                CreatePaddedFile(originalBytes, (int) bitSize, path, bitSize);
             }
         }
 
