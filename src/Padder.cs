@@ -8,17 +8,17 @@ namespace Padder
 {
     internal class Padder
     {
-        public void Pad(string path, params BitSize[] targetBitSize)
+        public void Pad(string path, params BitSize[] targetBitSizes)
         {
             var originalBytes = GetOriginalBytes(path);
             ValidateByteLength(originalBytes.Length);
 
-            CreatePaddedFiles(originalBytes, path, targetBitSize);
+            CreatePaddedFiles(originalBytes, path, targetBitSizes);
         }
 
-        private void CreatePaddedFiles(byte[] originalBytes, string path, params BitSize[] targetBitSize)
+        private void CreatePaddedFiles(byte[] originalBytes, string path, params BitSize[] targetBitSizes)
         {
-            foreach (var bitSize in targetBitSize)
+            foreach (var bitSize in targetBitSizes)
             {
                 // The enum value is the target size in kilobytes.
                 CreatePaddedFile(originalBytes, (int) bitSize, path, bitSize);

@@ -82,11 +82,11 @@ namespace Padder
         {
             var padder = new Padder();
             var filePath = GetFilePath(args);
-            var bitSizes = GetBitSize(args);
+            var bitSizes = GetBitSizes(args);
             padder.Pad(filePath, bitSizes);
         }
 
-        private static BitSize[] GetBitSize(string[] args)
+        private static BitSize[] GetBitSizes(string[] args)
         {
             var sizeArgs = GetSizeArgs(args);
             if (sizeArgs.Any())
